@@ -30,8 +30,11 @@ namespace JdeExporter
                 Environment.Exit(0);
             }
 
-            var window = GetConsoleWindow();
-            var result = ShowWindow(window, SW_HIDE);
+            if (OperatingSystem.IsWindows())
+            {
+                var window = GetConsoleWindow();
+                var result = ShowWindow(window, SW_HIDE);
+            }
             if (args.Length != 2)
             {
                 Environment.Exit(0);

@@ -1,0 +1,19 @@
+CREATE TABLE IF NOT EXISTS "MST_JDE_PART" (
+    "SHORT_PART_NUMBER" varchar PRIMARY KEY,
+    "CUST_PART_NUMBER" varchar,
+    "PART_NUMBER" varchar
+);
+
+CREATE TABLE IF NOT EXISTS "TRC_ITEM_AVAILABILITY" (
+    "PART_NUMBER" varchar,
+    "SHORT_PART_NUMBER" varchar,
+    "LOCATION" varchar,
+    "LOT_NUMBER" varchar,
+    "QUANTITY" smallint,
+    "LAST_RECEIPT_DT" timestamp without time zone,
+    PRIMARY KEY ("SHORT_PART_NUMBER", "LOT_NUMBER", "LOCATION", "QUANTITY")
+);
+
+CREATE TABLE IF NOT EXISTS "ACT_TRACKING_ASSY" (
+    "LOT_NUMBER" varchar PRIMARY KEY
+);
