@@ -4,6 +4,7 @@
 // Each view is a CSV file named after the view in the folder given on the command line.
 // Usage: JdeWebClient URL USER PASSWORD FOLDER
 using System;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -33,7 +34,7 @@ namespace JdeWebClient
                 string Page;
                 if (Request.Url.AbsolutePath == Url.AbsolutePath && Request.HttpMethod == "POST")
                 {
-                    var Form = HttpUtility.ParseQueryString(new StreamReader(Request.InputStream).ReadToEnd());
+                    NameValueCollection Form = HttpUtility.ParseQueryString(new StreamReader(Request.InputStream).ReadToEnd());
                     SignedIn = Form["User"] == args[1] && Form["Password"] == args[2];
                     if (SignedIn)
                     {
