@@ -45,7 +45,7 @@ namespace JdeExporter.Tests
             return ShortPartNumber + ",,WH1," + LotNumber + ",,,5" + new string(',', 16) + "2026-12-01 08:30";
         }
 
-        private static readonly string ItemMasterFile = string.Join("\n", "Header", ItemMasterRow("1001", "C-1001", "P-NEW"), ItemMasterRow("1002", "C-1002", "P-1002"), ItemMasterRow("1002", "C-1002", "P-1002"), ItemMasterRow("1003", "", "P-1003"));
+        private static readonly string ItemMasterFile = string.Join("\n", "Header", ItemMasterRow("1001", "C-1001", "P-NEW"), ItemMasterRow("1002", "C-1002", "P-1002"), ItemMasterRow("1002", "C-1002", "P-1002"), ItemMasterRow("1003", "", "P-1003"), "", "1004,,,C-1004");
         private static readonly string ItemAvailabilityFile = string.Join("\n", "Header", ItemAvailabilityRow("1001", "LOT-A"), ItemAvailabilityRow("1001", "LOT-X"), ItemAvailabilityRow("9999", "LOT-A"));
 
         private static void AssertItemMasterLoaded()
@@ -82,6 +82,17 @@ namespace JdeExporter.Tests
         }
 
         [Fact]
+        public void DataExportItemAvailabilityWithARowThatFailsToParseKeepsTheTable()
+        {
+            File.WriteAllText(string.Format(JdeConfig.ExportFilePath, JdeConfig.ItemAvailabilityFileName), ItemAvailabilityFile + "\n1001,,WH1,LOT-A,,,4.5");
+            new JdeItemAvailabilityParser().ParseAndExportFile();
+            using (JdeContext Context = new JdeContext())
+            {
+                Assert.Equal("P-OLD", Assert.Single(Context.TRC_ITEM_AVAILABILITY).PART_NUMBER);
+            }
+        }
+
+        [Fact]
         public void FullExportItemMasterLoadsTheBrowserView()
         {
             File.WriteAllText(Path.Combine(ViewDirectory, JdeConfig.ItemMasterBrowser + ".csv"), ItemMasterFile);
@@ -115,6 +126,38 @@ namespace JdeExporter.Tests
                 JdeConfig.ItemMasterBrowser = Browser;
             }
             Assert.False(File.Exists(ExportFile));
+        }
+
+        [Fact]
+        public void FullExportWithAWrongPasswordFailsAfterTheTryLimit()
+        {
+            string Password = JdeConfig.JDEPassword;
+            JdeConfig.JDEPassword = "Wrong";
+            try
+            {
+                Task<bool> Export = Task.Run(() => new JdeItemMasterExporter().Export());
+                Assert.True(Export.Wait(TimeSpan.FromSeconds(30)));
+                Assert.False(Export.Result);
+            }
+            finally
+            {
+                JdeConfig.JDEPassword = Password;
+            }
+        }
+
+        [Fact]
+        public void FullExportWithNoBrowserThrowsTheDriversError()
+        {
+            string ChromeExePath = JdeConfig.ChromeExePath;
+            JdeConfig.ChromeExePath = "/nonexistent/chromium";
+            try
+            {
+                Assert.Throws<InvalidOperationException>(() => new JdeItemMasterExporter());
+            }
+            finally
+            {
+                JdeConfig.ChromeExePath = ChromeExePath;
+            }
         }
     }
 }

@@ -34,7 +34,7 @@ namespace Database.Repositories
 
         public void RollbackTransaction()
         {
-            Context.Database.RollbackTransaction();
+            Context.Database.CurrentTransaction?.Rollback();
         }
 
         public void Dispose()

@@ -49,7 +49,7 @@ namespace JdeExporter.Exporters
             }
             catch (Exception ex)
             {
-                if (ex.GetType() == typeof(WebDriverException))
+                if (ex is WebDriverException)
                 {
                     if (FailCount < JdeConfig.SeleniumTryLimit)
                     {
@@ -60,6 +60,10 @@ namespace JdeExporter.Exporters
                     {
                         throw ex;
                     }
+                }
+                else
+                {
+                    throw;
                 }
             }
         }
@@ -137,7 +141,7 @@ namespace JdeExporter.Exporters
 
             try
             {
-                if (Driver.FindElementById("User") == null)
+                if (Driver.FindElementById("User") == null || FailCount++ >= JdeConfig.SeleniumTryLimit)
                 {
                     return;
                 }

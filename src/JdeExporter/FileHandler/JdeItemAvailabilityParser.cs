@@ -73,6 +73,7 @@ namespace JdeExporter.FileHandler
             catch(Exception ex)
             {
                 LoggingHelper.LogException(ex);
+                PartsList.Clear();
             }
             finally
             {
@@ -115,7 +116,7 @@ namespace JdeExporter.FileHandler
             }
             catch (Exception ex)
             {
-                BomItemRepository.RollbackTransaction();
+                BomItemRepository?.RollbackTransaction();
                 LoggingHelper.LogError(LogResource.ItemAvailabilityExportFailed);
                 LoggingHelper.LogException(ex);
             }

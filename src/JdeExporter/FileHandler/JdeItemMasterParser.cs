@@ -44,8 +44,8 @@ namespace JdeExporter.FileHandler
                     string[] Values = reader.ReadLine().Split(',');
                     MST_JDE_PART JdePart = new MST_JDE_PART();
                     JdePart.SHORT_PART_NUMBER = Values[0];
-                    JdePart.CUST_PART_NUMBER = Values[3];
-                    JdePart.PART_NUMBER = Values[10];
+                    JdePart.CUST_PART_NUMBER = Values.ElementAtOrDefault(3);
+                    JdePart.PART_NUMBER = Values.ElementAtOrDefault(10);
 
                     if (!string.IsNullOrEmpty(JdePart.SHORT_PART_NUMBER) && !string.IsNullOrEmpty(JdePart.CUST_PART_NUMBER) && !string.IsNullOrEmpty(JdePart.PART_NUMBER))
                     {
@@ -79,7 +79,7 @@ namespace JdeExporter.FileHandler
             }
             catch (Exception ex)
             {
-                JdePartRepository.RollbackTransaction();
+                JdePartRepository?.RollbackTransaction();
                 LoggingHelper.LogError(LogResource.ItemMasterExportFailed);
                 LoggingHelper.LogException(ex);
             }
