@@ -96,36 +96,36 @@ namespace JdeExporter.FileHandler
         private bool ExportParts(List<TRC_ITEM_AVAILABILITY> Parts)
         {
             LoggingHelper.LogMessage(LogResource.ItemAvailabilityExportStarted);
-            TrcItemAvailabilityRepository BomItemRepository = null;
+            TrcItemAvailabilityRepository ItemAvailabilityRepository = null;
             try
             {
-                BomItemRepository = new TrcItemAvailabilityRepository();
-                BomItemRepository.BeginTransaction();
-                BomItemRepository.TruncateTable();
+                ItemAvailabilityRepository = new TrcItemAvailabilityRepository();
+                ItemAvailabilityRepository.BeginTransaction();
+                ItemAvailabilityRepository.TruncateTable();
                 foreach (TRC_ITEM_AVAILABILITY Part in Parts)
                 {
-                    if (BomItemRepository.Find(Part.SHORT_PART_NUMBER, Part.LOT_NUMBER, Part.LOCATION, Part.QUANTITY) == null)
+                    if (ItemAvailabilityRepository.Find(Part.SHORT_PART_NUMBER, Part.LOT_NUMBER, Part.LOCATION, Part.QUANTITY) == null)
                     {
-                        BomItemRepository.AddEntry(Part);
+                        ItemAvailabilityRepository.AddEntry(Part);
                     }
                 }
-                BomItemRepository.Save();
-                BomItemRepository.CommitTransaction();
+                ItemAvailabilityRepository.Save();
+                ItemAvailabilityRepository.CommitTransaction();
                 LoggingHelper.LogMessage(LogResource.ItemAvailabilityExportSuccess);
                 return true;
             }
             catch (Exception ex)
             {
-                BomItemRepository?.RollbackTransaction();
+                ItemAvailabilityRepository?.RollbackTransaction();
                 LoggingHelper.LogError(LogResource.ItemAvailabilityExportFailed);
                 LoggingHelper.LogException(ex);
             }
             finally
             {
-                if(BomItemRepository != null)
+                if(ItemAvailabilityRepository != null)
                 {
-                    BomItemRepository.Dispose();
-                    BomItemRepository = null;
+                    ItemAvailabilityRepository.Dispose();
+                    ItemAvailabilityRepository = null;
                 }
             }
             return false;
