@@ -58,7 +58,6 @@ namespace JdeExporter.FileHandler
                             TracItemAvailability.LOT_NUMBER = Values[3];
                             TracItemAvailability.QUANTITY = short.Parse(Values[6]);
                             DateTime dt;
-                            dt = new DateTime();
                             DateTime.TryParse(Values[22], out dt);
                             TracItemAvailability.LAST_RECEIPT_DT = dt;
                             if (actTrackingAssyRepo.LotNumberExists(TracItemAvailability.LOT_NUMBER))
