@@ -33,7 +33,7 @@ namespace JdeExporter
             if (OperatingSystem.IsWindows())
             {
                 var window = GetConsoleWindow();
-                var result = ShowWindow(window, SW_HIDE);
+                ShowWindow(window, SW_HIDE);
             }
             if (args.Length != 2)
             {
